@@ -31,6 +31,21 @@ namespace brimetor
         /// </summary>
         internal static IList<StoryModel> Stories;
 
+        private static MainViewModel viewModel = null;
+
+        /// <summary>
+        /// The app's one MainViewModel, made on first use; MainPage shows it.
+        /// </summary>
+        public static MainViewModel ViewModel
+        {
+            get
+            {
+                if (viewModel == null)
+                    viewModel = new MainViewModel();
+                return viewModel;
+            }
+        }
+
         #region Image handle
 
         /// <summary>

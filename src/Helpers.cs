@@ -22,6 +22,10 @@ namespace brimetor {
             return string.Format(format, viewport, html, fontColor, backgroundColor, head);
         }
 
+        public static bool IsHorizontalFlick(this FlickGestureEventArgs e) {
+            return e.Direction == System.Windows.Controls.Orientation.Horizontal;
+        }
+
         public static DateTime ConvertTimestampToDateTime(long timestamp) {
             DateTime dtDateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
             dtDateTime = dtDateTime.ToLocalTime();

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using brimetor.Resources;
 using brimetor.Models;
 using Talnodor.Helpers;
 using System.Windows.Media;

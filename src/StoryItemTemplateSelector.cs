@@ -19,7 +19,7 @@ namespace brimetor {
                 if (model.IndexInCategory == 0) {
                     return this.FirstInCategory;
                 }
-                return this.FirstInCategory;
+                return this.Normal;
             }
 
             return base.SelectTemplate(item, container);

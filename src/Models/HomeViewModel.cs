@@ -15,7 +15,7 @@ namespace brimetor.Models {
 
         private BackgroundWorker _WorkerThread;
 
-        private IList<StockModel> _Stocks;
+        private IList<StockIndexModel> _Stocks;
         private IList<StoryModel> _Stories;
 
         private bool _IsLoadingStories;
@@ -25,7 +25,7 @@ namespace brimetor.Models {
 
         #region Bind Collections
 
-        public IList<StockModel> Stocks {
+        public IList<StockIndexModel> Stocks {
             get { return this._Stocks; }
             set {
                 this._Stocks = value;
