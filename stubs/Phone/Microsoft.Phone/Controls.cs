@@ -45,10 +45,6 @@ namespace Microsoft.Phone.Controls {
 
         public SolidColorBrush Background { get; set; }
 
-        public bool CanGoBack {
-            get { return this._BackStack.Count > 0; }
-        }
-
         public event EventHandler<NavigationEventArgs> Navigated;
 
         public event EventHandler<NavigationFailedEventArgs> NavigationFailed;
@@ -66,13 +62,13 @@ namespace Microsoft.Phone.Controls {
                 .FirstOrDefault(t => t != null && typeof(PhoneApplicationPage).IsAssignableFrom(t));
             if (type == null) {
                 if (this.NavigationFailed != null) {
-                    this.NavigationFailed(this, new NavigationFailedEventArgs(source, new InvalidOperationException("no page " + name)));
+                    this.NavigationFailed(this, new NavigationFailedEventArgs(new InvalidOperationException("no page " + name)));
                 }
                 return false;
             }
             var old = this.Content as PhoneApplicationPage;
             if (old != null) {
-                old.NavigatedFrom(new NavigationEventArgs(null, source, NavigationMode.New));
+                old.NavigatedFrom(new NavigationEventArgs(NavigationMode.New));
                 this._BackStack.Push(old);
             }
             var page = (PhoneApplicationPage)Activator.CreateInstance(type);
@@ -82,7 +78,7 @@ namespace Microsoft.Phone.Controls {
                 .Select(pair => pair.Split(new[] { '=' }, 2))
                 .ToDictionary(pair => Uri.UnescapeDataString(pair[0]), pair => pair.Length > 1 ? Uri.UnescapeDataString(pair[1]) : string.Empty));
             page.NavigationService = new NavigationService(this);
-            this.Arrive(page, source, NavigationMode.New);
+            this.Arrive(page, NavigationMode.New);
             return true;
         }
 
@@ -91,13 +87,13 @@ namespace Microsoft.Phone.Controls {
             var page = this._BackStack.Pop();
             Console.WriteLine("navigate back: " + page.GetType().Name);
             var old = (PhoneApplicationPage)this.Content;
-            old.NavigatedFrom(new NavigationEventArgs(page, null, NavigationMode.Back));
+            old.NavigatedFrom(new NavigationEventArgs(NavigationMode.Back));
             this.Content = page;
-            this.Arrive(page, null, NavigationMode.Back);
+            this.Arrive(page, NavigationMode.Back);
         }
 
-        private void Arrive(PhoneApplicationPage page, Uri source, NavigationMode mode) {
-            var args = new NavigationEventArgs(page, source, mode);
+        private void Arrive(PhoneApplicationPage page, NavigationMode mode) {
+            var args = new NavigationEventArgs(mode);
             if (this.Navigated != null) {
                 this.Navigated(this, args);
             }

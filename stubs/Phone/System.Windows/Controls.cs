@@ -111,24 +111,15 @@ namespace System.Windows.Controls {
             if (index == this._SelectedIndex && Equals(item, this._SelectedItem)) {
                 return;
             }
-            var removed = this._SelectedItem == null ? new object[0] : new[] { this._SelectedItem };
             this._SelectedIndex = index;
             this._SelectedItem = item;
             if (this.SelectionChanged != null) {
-                this.SelectionChanged(this, new SelectionChangedEventArgs(removed, item == null ? new object[0] : new[] { item }));
+                this.SelectionChanged(this, new SelectionChangedEventArgs());
             }
         }
     }
 
     public class SelectionChangedEventArgs : RoutedEventArgs {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) {
-            this.RemovedItems = removedItems;
-            this.AddedItems = addedItems;
-        }
-
-        public IList AddedItems { get; private set; }
-
-        public IList RemovedItems { get; private set; }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);

@@ -10,30 +10,19 @@ namespace System.Windows.Navigation {
     }
 
     public class NavigationEventArgs : EventArgs {
-        public NavigationEventArgs(object content, Uri uri, NavigationMode navigationMode) {
-            this.Content = content;
-            this.Uri = uri;
+        public NavigationEventArgs(NavigationMode navigationMode) {
             this.NavigationMode = navigationMode;
         }
-
-        public object Content { get; private set; }
-
-        public Uri Uri { get; private set; }
 
         public NavigationMode NavigationMode { get; private set; }
     }
 
     public class NavigationFailedEventArgs : EventArgs {
-        public NavigationFailedEventArgs(Uri uri, Exception exception) {
-            this.Uri = uri;
+        public NavigationFailedEventArgs(Exception exception) {
             this.Exception = exception;
         }
 
-        public Uri Uri { get; private set; }
-
         public Exception Exception { get; private set; }
-
-        public bool Handled { get; set; }
     }
 
     public sealed class NavigationContext {
