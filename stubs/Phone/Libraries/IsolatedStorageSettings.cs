@@ -1,5 +1,6 @@
 // Stand-in for the phone's IsolatedStorageSettings: string values kept in a file beside the running
-// program, written by Save() and read back on the next start.
+// program, written by Save() at once and, as the phone does when the app closes, when the program ends,
+// and read back on the next start.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +14,7 @@ namespace System.IO.IsolatedStorage {
 
         private IsolatedStorageSettings(string file) {
             this._File = file;
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => this.Save();
             if (File.Exists(file)) {
                 foreach (var entry in JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file))) {
                     this._Values[entry.Key] = entry.Value;
