@@ -28,9 +28,9 @@ namespace brimetor {
 
         public static DateTime ConvertTimestampToDateTime(long timestamp) {
             DateTime dtDateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-            dtDateTime = dtDateTime.ToLocalTime();
-
             dtDateTime = dtDateTime.AddSeconds(timestamp);
+
+            dtDateTime = dtDateTime.ToLocalTime();
             return dtDateTime;
         }
     }

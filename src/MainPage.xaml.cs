@@ -105,6 +105,8 @@ namespace brimetor
             // SelectedStory is assigned before navigating, so it already holds the tapped story
             // when the details page loads.
             NavigationService.Navigate(new Uri("/DetailsPage.xaml", UriKind.Relative));
+            // Clearing the selection lets the same story be chosen again after coming back.
+            MainListBox.SelectedItem = null;
         }
        
 

@@ -48,10 +48,19 @@ namespace brimetor.Tests {
 
         [Fact]
         public void HomeLoadsTheLatestFromTheServerOnceAndFromTheCacheOnTheNextStart() {
-            using (var phone = new TestPhone()) {
-                var stories = Home(phone.Open<PanoramaHome>("/PanoramaHome.xaml")).Stories;
-                Assert.Equal(new[] { "a", "b", "c", "f", "e", "d" }, stories.Select(s => s.Id));
-                Assert.False(Home(phone.Frame.Content as PhoneApplicationPage).IsLoading);
+            using (var phone = new TestPhone(TestPhone.DefaultStories.Replace("\"show_english\":\"0\"", "\"show_english\":\"0\",\"eheadline\":null"))) {
+                var model = Home(phone.Open<PanoramaHome>("/PanoramaHome.xaml"));
+                Assert.Equal(new[] { "a", "b", "c", "f", "e", "d" }, model.Stories.Select(s => s.Id));
+                Assert.Equal(string.Empty, model.Stories[1].EnglishTitle);
+                Assert.False(model.IsLoading);
+
+                model.Stories = null;
+                phone.Frame.Dispatcher.BeginInvoke(() => {
+                    model.LoadStoryAsync();
+                    model.LoadStoryAsync();
+                });
+                phone.Run();
+                Assert.Equal(6, model.Stories.Count);
             }
             using (var phone = new TestPhone(TestPhone.Feed(TestPhone.Story("z", 0, 9)), false)) {
                 Assert.Equal("a", Home(phone.Open<PanoramaHome>("/PanoramaHome.xaml")).Stories[0].Id);
@@ -268,16 +277,30 @@ namespace brimetor.Tests {
         public void MainPageGroupsTheDaysStoriesAndStepsDaysByAppBarAndFlick() {
             var stories = TestPhone.DefaultStories.TrimEnd(']') + "," + TestPhone.Story("p", 1, 9, "1") + "]";
             using (var phone = new TestPhone(stories)) {
+                phone.Open<PanoramaHome>("/PanoramaHome.xaml");
                 var page = phone.Open<MainPage>("/MainPage.xaml");
                 var model = (MainViewModel)page.DataContext;
                 var flick = GestureService.GetGestureListener((Grid)page.FindName("LayoutRoot"));
                 Assert.Equal(new[] { "头条新闻", "全球新闻", "分析评论", "专栏特写" }, model.GroupedStories.Select(g => g.Title));
                 Assert.Equal(new[] { "a", "p" }, model.GroupedStories.First().Select(s => s.Id));
+                Assert.False(model.IsLoading);
+
+                var list = (ListBox)page.FindName("MainListBox");
+                Action<int, string> tap = (index, id) => {
+                    list.ItemsSource = model.GroupedStories.SelectMany(g => g).ToList();
+                    list.SelectedIndex = index;
+                    Assert.IsType<DetailsPage>(phone.Frame.Content);
+                    Assert.Equal(id, model.SelectedStory.Id);
+                    phone.Frame.GoBack();
+                };
+                tap(5, "b");
 
                 TestPhone.Button(page, 0).RaiseClick();
+                Assert.True(model.IsLoading);
                 phone.Run();
                 Assert.Equal(TestPhone.Weekday(1), model.SelectedDate);
                 Assert.Equal(new[] { "p" }, model.GroupedStories.Single().Select(s => s.Id));
+                tap(0, "p");
                 TestPhone.Button(page, 2).RaiseClick();
                 Assert.Null(model.SelectedDate);
                 Assert.Equal(7, model.GroupedStories.Sum(g => g.Count));
@@ -285,6 +308,12 @@ namespace brimetor.Tests {
                 Assert.Equal(TestPhone.Weekday(1), model.SelectedDate);
                 flick.RaiseFlick(600, 0);
                 Assert.Null(model.SelectedDate);
+                for (var i = 0; i < 4; i++) {
+                    flick.RaiseFlick(-600, 0);
+                    phone.Run();
+                }
+                Assert.Equal(TestPhone.Weekday(4), model.SelectedDate);
+                Assert.Empty(model.GroupedStories);
 
                 phone.StopServer();
                 TestPhone.Button(page, 1).RaiseClick();

@@ -88,6 +88,7 @@ namespace brimetor.Tests {
             var longFirst = new string('长', 200) + "\r\n第二段";
             var story = StoryViewModel.CreateFromStoryData(new StoryData { cheadline = "t", cshortleadbody = "s", cbody = longFirst, pubdate = "0" });
             Assert.Single(story.PreviewParagraphs);
+            Assert.Empty(StoryViewModel.CreateFromStoryData(new StoryData { cheadline = "t", cshortleadbody = "s", cbody = "<p></p>\r\n", pubdate = "0" }).PreviewParagraphs);
         }
 
         [Fact]
@@ -111,6 +112,7 @@ namespace brimetor.Tests {
             Assert.Equal(true, converter.ConvertBack(Visibility.Visible, null, null, null));
             Assert.Equal(false, converter.ConvertBack(Visibility.Visible, null, true, null));
             Assert.Equal(true, converter.ConvertBack(Visibility.Collapsed, null, true, null));
+            Assert.Equal(false, converter.ConvertBack(Visibility.Visible, null, "True", null));
         }
 
         [Fact]
@@ -141,6 +143,8 @@ namespace brimetor.Tests {
         [Fact]
         public void MainViewModelStepsOverWeekendsAndReturnsHomeAtToday() {
             var model = new MainViewModel();
+            model.NextStory(true);
+            Assert.Equal(-1, model.SelectedStoryIndex);
             model.NextDay(true);
             Assert.Equal(TestPhone.Weekday(1), model.SelectedDate);
             model.NextDay(false);

@@ -116,6 +116,7 @@ namespace brimetor.Models {
 
         public void LoadStoryFromLocal(object sender, DoWorkEventArgs e) {
             e.Result = this._StoryService.LoadDataFromLocal();
+            e.Cancel = ((BackgroundWorker)sender).CancellationPending;
         }
 
         public void LoadStoryFromLocalCompleted(object sender, RunWorkerCompletedEventArgs e) {
@@ -138,14 +139,15 @@ namespace brimetor.Models {
         }
 
         public void LoadStoryAsync() {
-            if (this._WorkerThread == null) {
-                this._WorkerThread = new BackgroundWorker { };
-                this._WorkerThread.DoWork += this.LoadStoryFromLocal;
-                this._WorkerThread.RunWorkerCompleted += this.LoadStoryFromLocalCompleted;
+            if (this._WorkerThread != null && this._WorkerThread.IsBusy) {
+                this._WorkerThread.CancelAsync();
+                this._WorkerThread = null;
             }
 
-            if (this._WorkerThread.IsBusy) {
-                this._WorkerThread.CancelAsync();
+            if (this._WorkerThread == null) {
+                this._WorkerThread = new BackgroundWorker { WorkerSupportsCancellation = true };
+                this._WorkerThread.DoWork += this.LoadStoryFromLocal;
+                this._WorkerThread.RunWorkerCompleted += this.LoadStoryFromLocalCompleted;
             }
 
             this._WorkerThread.RunWorkerAsync();

@@ -55,7 +55,7 @@ namespace brimetor.Models
             }
         }
 
-        public bool IsLoading { get { return !this._IsBusy; } }
+        public bool IsLoading { get { return this._IsBusy; } }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -75,7 +75,9 @@ namespace brimetor.Models
             dateService.LoadDataFromServer(
                 storylist =>
                 {
-                    FillStoryList(storylist);
+                    // Null, for a day with no stories, keeps the current list, as LoadStory does.
+                    if (storylist != null)
+                        FillStoryList(storylist);
                     if (onCompleted != null)
                         onCompleted();
                 },
@@ -112,6 +114,7 @@ namespace brimetor.Models
         void FillStoryList(StoryViewModel[] stories)
         {
             this.Stories = stories;
+            this.SelectedStoryIndex = -1;
             this.NotifyPropertyChanged("GroupedStories");
         }
 
@@ -140,8 +143,7 @@ namespace brimetor.Models
                 if (SelectedStoryIndex < 0)
                     return null;
 
-                // Assumes the index is still within Stories; replacing the list does not reset the
-                // index.
+                // The index is within Stories, because replacing the list resets it.
                 return Stories[SelectedStoryIndex];
             }
             set
@@ -241,8 +243,9 @@ namespace brimetor.Models
 
             var newIndex = this.SelectedStoryIndex + step;
             // Wraps around: stepping back from index 0 lands on the last story, and forward from
-            // the last lands on 0. Index -1 stepped forward gives 0. With no stories the length is
-            // zero and the modulo throws.
+            // the last lands on 0. Index -1 stepped forward gives 0. With no stories nothing changes.
+            if (Stories.Length == 0)
+                return;
             App.ViewModel.SelectedStoryIndex = (newIndex + Stories.Length) % Stories.Length;
         }
     }

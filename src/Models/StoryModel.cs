@@ -59,9 +59,9 @@ namespace brimetor.Models
             }
             set
             {
-                // Trimmed on set like Title, with the same throw on a null eheadline. The field
-                // starts as an empty string, so a record without eheadline leaves it empty.
-                _eTitle = value.Trim();
+                // Trimmed on set like Title; a null eheadline, sent for a story with no English
+                // version, is stored as empty, as is a record without eheadline.
+                _eTitle = (value ?? string.Empty).Trim();
             }
         }
 

@@ -53,7 +53,10 @@ namespace brimetor.Models
             get
             {
                 // When the first paragraph is under 180 characters, the second is added. Lengths
-                // 120 and 400 give both paragraphs; 200 gives only the first.
+                // 120 and 400 give both paragraphs; 200 gives only the first. A body with no
+                // paragraphs gives none.
+                if (Paragraphs.Count == 0)
+                    return Paragraphs;
                 if (Paragraphs[0].Length < 180 && Paragraphs.Count > 1)
                 {
                     return new string[] { Paragraphs[0], Paragraphs[1] };
@@ -74,7 +77,7 @@ namespace brimetor.Models
                             data.clongleadbody.Trim() : data.cshortleadbody.Trim(),
                 Author = (data.cbyline_description + data.cauthor).Trim(),
                 RawContent = Helpers.StripHtmlTags(data.cbody),
-                PublishedOn = new DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime().AddSeconds(Convert.ToInt32(data.pubdate)),
+                PublishedOn = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds(Convert.ToInt32(data.pubdate)).ToLocalTime(),
                 Category = GetCategory(data)
             };
 

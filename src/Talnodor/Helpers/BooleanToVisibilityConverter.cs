@@ -39,9 +39,9 @@ namespace Talnodor.Helpers
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             bool flag = (value is Visibility) && (((Visibility)value) == Visibility.Visible);
-            // Here the parameter is cast, not parsed, so it must be a boxed bool rather than a
-            // string.
-            if ((parameter != null) && ((bool)parameter))
+            // The parameter is parsed from its text, so the string Convert takes and a boxed bool
+            // both work.
+            if ((parameter != null) && bool.Parse(parameter.ToString()))
             {
                 flag = !flag;
             }
