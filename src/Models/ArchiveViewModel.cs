@@ -127,13 +127,13 @@ namespace brimetor.Models
             return false;
         }
         
-        public void NextDay(bool moveToPrevDay)
+        public void NextDay(bool isTomorrow)
         {
             DateTime date = this.SelectedDate;
             // true steps one day later, false one day earlier. The same step repeats past
             // weekends; for example, moving earlier from a Monday skips Sunday and Saturday and
             // lands on Friday.
-            int i = moveToPrevDay ? 1 : -1;
+            int i = isTomorrow ? 1 : -1;
             date = date.AddDays(i);
             while (IsHoliday(date))
             {
