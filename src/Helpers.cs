@@ -9,9 +9,7 @@ namespace brimetor {
         private static Regex reg = new Regex("<.*?>", options);
 
         public static string StripHtmlTags(this string html) {
-            string temp = reg.Replace(html, string.Empty);
-
-            return temp;
+            return reg.Replace(html, string.Empty);
         }
 
         public static string ConvertHtml(this string html, string fontColor, string backgroundColor) {

@@ -99,7 +99,7 @@ namespace brimetor.Models
                     // A null result keeps the previous list. Success, error and the final callback
                     // are separate, and only the final one clears IsLoading.
                     if (storylist != null)
-                        Stories = storylist as IList<StoryModel>;
+                        Stories = storylist;
                 },
                 (WebHelper.WebRequestException error) => {
                     if (onError != null)

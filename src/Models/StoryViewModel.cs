@@ -42,7 +42,7 @@ namespace brimetor.Models
                     // Splits on paragraph tags and CRLF and drops empty pieces, so
                     // "<p>A</p>\r\n<p>B</p>" gives ["A","B"]. The result is computed once, so
                     // later RawContent changes are not reflected.
-                    _Paragraphs = RawContent.Split(new string[] { "<p>", "</p>", "\r\n" }, StringSplitOptions.RemoveEmptyEntries);;
+                    _Paragraphs = RawContent.Split(new string[] { "<p>", "</p>", "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                 }
                 return _Paragraphs;
             }
