@@ -8,7 +8,7 @@ using Talnodor.Helpers;
 using Xunit;
 
 namespace brimetor.Tests {
-    /// <summary>The rules the jobs rest on, grouped by the class that holds them.</summary>
+    /// <summary>The rules the pages rest on, grouped by the class that holds them.</summary>
     public class RuleTests {
         private static readonly DateTime Monday = new DateTime(2026, 11, 30);
 

@@ -14,8 +14,8 @@ using Xunit;
 using YourLastAboutDialog;
 
 namespace brimetor.Tests {
-    /// <summary>One test a job, through the pages and their XAML as the app joins them.</summary>
-    public class JobTests {
+    /// <summary>What a user does on each page, through the pages and their XAML as the app joins them.</summary>
+    public class PageTests {
         private static HomeViewModel Home(PhoneApplicationPage page) {
             return (HomeViewModel)page.DataContext;
         }
